@@ -4,8 +4,8 @@ namespace CalraTo.Providers
 {
     public enum ProviderTypes
     {
-        SALESFORCE,
-        PIPEDRIVE
+        SalesForce,
+        PipeDrive
     }
 
     /// <summary>
