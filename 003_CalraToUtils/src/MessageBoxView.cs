@@ -23,6 +23,10 @@ namespace CalraTo.Utils
         {
             m_Callback = callback;
 
+            // Each Init adds the listeners afresh, so the earlier ones go first.
+            m_BtnClose.onClick.RemoveAllListeners();
+            m_BtnOk.onClick.RemoveAllListeners();
+
             m_BtnClose.onClick.AddListener(delegate
             {
                 CloseWindow();

@@ -70,6 +70,11 @@ namespace UnityEngine.Events
             m_Listeners += call;
         }
 
+        public void RemoveAllListeners()
+        {
+            m_Listeners = null;
+        }
+
         public void Invoke()
         {
             m_Listeners?.Invoke();

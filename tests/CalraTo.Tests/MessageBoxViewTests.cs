@@ -42,11 +42,14 @@ namespace CalraTo.Tests
         [Fact]
         public void OkRunsTheCallbackBeforeHiding()
         {
+            int calls = 0;
             bool shownDuringCallback = false;
-            m_View.Init("Sign-in", "Done.", () => shownDuringCallback = m_View.gameObject.activeSelf);
+            m_View.Init("Sign-in", "First.");
+            m_View.Init("Sign-in", "Done.", () => { calls++; shownDuringCallback = m_View.gameObject.activeSelf; });
 
             m_Ok.onClick.Invoke();
 
+            Assert.Equal(1, calls);
             Assert.True(shownDuringCallback);
             Assert.False(m_View.gameObject.activeSelf);
         }

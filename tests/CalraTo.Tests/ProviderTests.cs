@@ -99,6 +99,11 @@ namespace CalraTo.Tests
             Assert.Null(data.AccessToken);
             Assert.Equal(1, failed);
             Assert.Equal(1, succeeded);
+
+            data = Navigate(provider, DevUrl + "Account/ExternalLoginFailure?reason=");
+            Assert.Equal(LoginStatus.FAILED, data.LoginStatus);
+            Assert.Equal("", data.Reason);
+            Assert.Equal(2, failed);
         }
 
         /// <summary>

@@ -83,9 +83,9 @@ namespace CalraTo.Providers
         {
             if (url.Contains(LOGIN_FAILED_URL))
             {
-                // The reason is everything up to the first '&'. If nothing follows the failure
-                // prefix the split is empty and indexing [0] throws.
-                string failureReason = url.Replace(LOGIN_FAILED_URL, "").Split(new char[] { '&' }, System.StringSplitOptions.RemoveEmptyEntries)[0].Replace(FAILURE_REASON, "");
+                // The reason is everything up to the first '&', empty if nothing follows the
+                // failure prefix.
+                string failureReason = url.Replace(LOGIN_FAILED_URL, "").Split(new char[] { '&' }, System.StringSplitOptions.None)[0].Replace(FAILURE_REASON, "");
 
                 // save to file
                 ExternalLoginData loginData = new ExternalLoginData();

@@ -73,9 +73,8 @@ namespace CalraTo.Providers
         {
             if (url.Contains(LOGIN_FAILED_URL))
             {
-                // Takes the text up to the first '&'. If nothing follows the prefix, indexing [0]
-                // throws.
-                string failureReason = url.Replace(LOGIN_FAILED_URL, "").Split(new char[] { '&' }, System.StringSplitOptions.RemoveEmptyEntries)[0].Replace(FAILURE_REASON, "");
+                // Takes the text up to the first '&', empty if nothing follows the prefix.
+                string failureReason = url.Replace(LOGIN_FAILED_URL, "").Split(new char[] { '&' }, System.StringSplitOptions.None)[0].Replace(FAILURE_REASON, "");
 
                 // save to file
                 ExternalLoginData loginData = new ExternalLoginData();
