@@ -16,22 +16,21 @@ namespace CalraTo.Utilities
             {
                 // For "a" (97): 5381*33 = 177573, and XOR 97 gives 177604, so the name read is
                 // "a_h177604".
-                n = unchecked((n * 33) ^ ((uint)ch));
+                n = unchecked((n * 33) ^ ch);
             }
             key = key + "_h" + n;
 
-            object output_str;
-            output_str = null;
+            object value = null;
 
             using (var regKey = Registry.CurrentUser.OpenSubKey(path, RegistryKeyPermissionCheck.ReadSubTree))
             {
                 if (regKey != null)
                 {
-                    output_str = regKey.GetValue(key);
+                    value = regKey.GetValue(key);
                 }
             }
 
-            return output_str;
+            return value;
         }
     }
 }

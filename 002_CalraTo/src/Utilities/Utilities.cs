@@ -67,7 +67,7 @@ namespace CalraTo.Utilities
                 @"Software\Microsoft\Internet Explorer\Main\FeatureControl\" + feature,
                 RegistryKeyPermissionCheck.ReadWriteSubTree))
             {
-                key.SetValue(appName, (UInt32)value, RegistryValueKind.DWord);
+                key.SetValue(appName, value, RegistryValueKind.DWord);
             }
         }
 
