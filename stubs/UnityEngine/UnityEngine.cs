@@ -1,4 +1,4 @@
-// A stand-in for Unity, not the engine: only the members that the scripts in 003_CalraToUtils call,
+// A stand-in for Unity, not the engine: only the members that the scripts in CalraTo.Utils call,
 // so that they build and run outside Unity. Text measures its height by lines of a fixed height.
 using System;
 
